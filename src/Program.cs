@@ -53,7 +53,8 @@ namespace SerialPortTest
 
                 int Counter = 0;
                 // Output files are reset first so values from an earlier run are never left behind
-                // when no valid burst arrives.
+                // when no valid burst arrives, and an earlier run's IOError.txt no longer reports failure.
+                File.Delete(AppDomain.CurrentDomain.BaseDirectory + "\\IOError.txt");
                 File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "\\Latitude.txt"," ");
                 File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "\\Longitude.txt", " ");
                 File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "\\GPSData.txt", " ");
@@ -100,6 +101,7 @@ namespace SerialPortTest
 
                             LineCounter++;
                         }
+                        file.Close();
                         // Only the first complete burst is processed.
                         break;
                     
