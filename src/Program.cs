@@ -69,7 +69,7 @@ namespace SerialPortTest
                     // are skipped.
                     if (answer.StartsWith("$GNGSA")==true && answer.Contains("$GPRMC") == true && answer.Contains("$GPGSV") == true && answer.Contains("$GPRMC") == true  && answer.Contains("$PQXFI") == true && answer.Contains("$GPGSA") == true && answer.Contains("$GNGSA") == true)
                     {
-                        File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "\\GPSData.txt", answer.ToString());
+                        File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "\\GPSData.txt", answer);
                         Thread.Sleep(200);
                         // The burst is read back from the file just written so it can be scanned
                         // line by line.
@@ -92,9 +92,9 @@ namespace SerialPortTest
                                         string Latitude = (LineValues[3] + " " + LineValues[4]);
                                         string Longitude = (LineValues[5] + " " + LineValues[6]);
 
-                                        File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "\\Latitude.txt", Latitude.ToString());
+                                        File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "\\Latitude.txt", Latitude);
                                         Thread.Sleep(200);
-                                        File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "\\Longitude.txt",Longitude.ToString());
+                                        File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "\\Longitude.txt",Longitude);
                                     }
                                 }
                             }
