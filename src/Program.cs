@@ -67,7 +67,7 @@ namespace SerialPortTest
                     // ReadExisting returns whatever has arrived, so a burst is accepted only if it
                     // begins with $GNGSA and contains every listed sentence type; partial bursts
                     // are skipped.
-                    if (answer.StartsWith("$GNGSA")==true && answer.Contains("$GPRMC") == true && answer.Contains("$GPGSV") == true && answer.Contains("$GPRMC") == true  && answer.Contains("$PQXFI") == true && answer.Contains("$GPGSA") == true && answer.Contains("$GNGSA") == true)
+                    if (answer.StartsWith("$GNGSA")==true && answer.Contains("$GPRMC") == true && answer.Contains("$GPGSV") == true && answer.Contains("$PQXFI") == true && answer.Contains("$GPGSA") == true && answer.Contains("$GNGSA") == true)
                     {
                         File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "\\GPSData.txt", answer);
                         Thread.Sleep(200);
