@@ -84,10 +84,10 @@ namespace SerialPortTest
                                     // Field 3 and 4 hold latitude and its hemisphere, 5 and 6
                                     // longitude and its hemisphere; a combined length above 7
                                     // rejects empty fields when there is no fix.
-                                    int FirstField = LineValues[3].Length + LineValues[4].Length;
-                                    int Secondfield = LineValues[5].Length + LineValues[6].Length;
+                                    int LatitudeLength = LineValues[3].Length + LineValues[4].Length;
+                                    int LongitudeLength = LineValues[5].Length + LineValues[6].Length;
 
-                                    if (FirstField > 7 && Secondfield > 7)
+                                    if (LatitudeLength > 7 && LongitudeLength > 7)
                                     {
                                         string Latitude = (LineValues[3] + " " + LineValues[4]);
                                         string Longitude = (LineValues[5] + " " + LineValues[6]);
