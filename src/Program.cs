@@ -13,7 +13,6 @@ namespace SerialPortTest
         static void Main(string[] args)
         {
             string SerialPortName = "";
-            int LineCounter = 0;
             string line;
 
             foreach (string arg in args)
@@ -32,7 +31,6 @@ namespace SerialPortTest
                 Environment.Exit(0);
             }
 
-            LineCounter = 0;
             SerialPort SerialPort1 = new SerialPort(SerialPortName, 9600, Parity.None, 8, StopBits.One);
             try
             {
@@ -99,7 +97,6 @@ namespace SerialPortTest
                                 }
                             }
 
-                            LineCounter++;
                         }
                         file.Close();
                         // Only the first complete burst is processed.
